@@ -47,6 +47,7 @@ namespace PdcCharNoGetter
                 {
                     LOGGER.info("登録開始");
                     string url = "https://register.example/userPhp/serverMain_loginAndInsertHensei.php";
+                    url = Environment.GetEnvironmentVariable("PDFO_URL") ?? url;
                     string res = sendRecv(paramMap, url);
 
                     res = Regex.Unescape(res);  // Unicodeエスケープデータをデコード
