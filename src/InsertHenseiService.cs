@@ -32,7 +32,7 @@ namespace PdcCharNoGetter
             string errMes = inputCheck(paramMap);
             if (errMes != null)
             {
-                MessageBox.Show(errMes, "エラー", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Warning);
+                MessageBox.Show(errMes, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
             else
             {
@@ -50,8 +50,8 @@ namespace PdcCharNoGetter
                     url = Environment.GetEnvironmentVariable("PDFO_URL") ?? url;
                     string res = sendRecv(paramMap, url);
 
-                    res = Regex.Unescape(res);  // Unicodeエスケープデータをデコード
-                    LOGGER.debug("受信データ：" + res);
+                    string resLog = Regex.Unescape(res);  // ログ用にUnicodeエスケープデータをデコード
+                    LOGGER.debug("受信データ：" + resLog);
 
                     // Json文字列を中継クラスにデシリアライズしてメッセージの取り出し
                     PdfoJsonResult result2 = jsonDeserialized(res);

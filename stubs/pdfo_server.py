@@ -22,7 +22,7 @@ class Handler(BaseHTTPRequestHandler):
         body = self.rfile.read(int(self.headers.get("Content-Length", 0))).decode("utf-8")
         form = {k: v[0] for k, v in parse_qs(body, keep_blank_values=True).items()}
         if form.get("password") != PASSWORD:
-            reply = {"resultCode": "1", "resultMsg": "ログインに失敗しました。", "errMsg": "パスワードが違います。"}
+            reply = {"resultCode": "1", "resultMsg": "ログインに失敗しました。", "errMsg": "パスワードが違います。\n再入力してください。"}
         else:
             with open(DATA_FILE, "a", encoding="utf-8") as f:
                 f.write(json.dumps({k: form.get(k, "") for k in FIELDS}, ensure_ascii=False) + "\n")

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
-using System.Text.RegularExpressions;
+using System.Windows.Forms;
 using Xunit;
 
 namespace PdcCharNoGetter
@@ -69,18 +69,18 @@ namespace PdcCharNoGetter
             {
                 try
                 {
-                    string url = "http://127.0.0.1:" + stub.StandardOutput.ReadLine() + "/userPhp/serverMain_loginAndInsertHensei.php";
+                    Environment.SetEnvironmentVariable("PDFO_URL", "http://127.0.0.1:" + stub.StandardOutput.ReadLine() + "/userPhp/serverMain_loginAndInsertHensei.php");
                     Dictionary<string, string> paramMap = new Dictionary<string, string> {
                         { "henseiLink", "https://example/h/1" }, { "dungeonName", "ダンジョン" }, { "useChar", "キャラ" },
                         { "remarks", "" }, { "password", "secret" } };
-                    PdfoJsonResult result = register(paramMap, url);
-                    Assert.Equal("0", result.resultCode);
-                    Assert.Equal("編成を登録しました。", result.resultMsg);
+                    string log = register(paramMap);
+                    Assert.Contains("resultCode：0", log);
+                    Assert.Contains("resultMsg ：編成を登録しました。", log);
 
                     paramMap["password"] = "wrong";
-                    result = register(paramMap, url);
-                    Assert.Equal("1", result.resultCode);
-                    Assert.Equal("ログインに失敗しました。", result.resultMsg);
+                    log = register(paramMap);
+                    Assert.Contains("resultMsg ：ログインに失敗しました。", log);
+                    Assert.Contains("errMsg    ：パスワードが違います。\n再入力してください。", log);
 
                     Assert.Equal(new[] { "{\"henseiLink\": \"https://example/h/1\", \"dungeonName\": \"ダンジョン\", \"useChar\": \"キャラ\", \"remarks\": \"\"}" },
                         File.ReadAllLines(dataFile));
@@ -93,10 +93,16 @@ namespace PdcCharNoGetter
             }
         }
 
-        // The service's own steps after the send, as doExe joins them.
-        private static PdfoJsonResult register(Dictionary<string, string> paramMap, string url)
+        // Runs doExe as the window's button does, pressing OK on each message box; returns what it logged of the reply.
+        private static string register(Dictionary<string, string> paramMap)
         {
-            return (PdfoJsonResult)call("jsonDeserialized", Regex.Unescape((string)call("sendRecv", paramMap, url)));
+            using (Timer timer = new Timer { Interval = 100, Enabled = true })
+            {
+                timer.Tick += (s, e) => { if (Application.OpenForms.Count > 0) Application.OpenForms[0].DialogResult = DialogResult.OK; };
+                new InsertHenseiService().doExe(paramMap);
+            }
+            string log = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PdcCharNoGetter.log"));
+            return log.Substring(log.LastIndexOf("resultCode"));
         }
     }
 }
