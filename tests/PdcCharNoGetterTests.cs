@@ -11,6 +11,7 @@ namespace PdcCharNoGetter
     // One class, so the tests run one after another (they share the log file).
     public class PdcCharNoGetterTests
     {
+        private static readonly string LOG_FILE = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PdcCharNoGetter.log");
         private const string REQUIRED = "アドレス、ダンジョン名、使用キャラは必須です。";
 
         private static object call(string method, params object[] args)
@@ -54,7 +55,7 @@ namespace PdcCharNoGetter
         {
             Logger.getInstance("LoggerTest").info_start("doExe");
             Logger.getInstance("LoggerTest").debug("送信データ");
-            string[] lines = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PdcCharNoGetter.log"));
+            string[] lines = File.ReadAllLines(LOG_FILE);
             Assert.EndsWith("[INFO] LoggerTest doExe start", lines[lines.Length - 2]);
             Assert.EndsWith("[DEBUG] LoggerTest 送信データ", lines[lines.Length - 1]);
         }
@@ -79,6 +80,7 @@ namespace PdcCharNoGetter
 
                     paramMap["password"] = "wrong";
                     log = register(paramMap);
+                    Assert.Contains("resultCode：1", log);
                     Assert.Contains("resultMsg ：ログインに失敗しました。", log);
                     Assert.Contains("errMsg    ：パスワードが違います。\n再入力してください。", log);
 
@@ -101,7 +103,7 @@ namespace PdcCharNoGetter
                 timer.Tick += (s, e) => { if (Application.OpenForms.Count > 0) Application.OpenForms[0].DialogResult = DialogResult.OK; };
                 new InsertHenseiService().doExe(paramMap);
             }
-            string log = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PdcCharNoGetter.log"));
+            string log = File.ReadAllText(LOG_FILE);
             return log.Substring(log.LastIndexOf("resultCode"));
         }
     }
