@@ -54,15 +54,15 @@ namespace PdcCharNoGetter
                     LOGGER.debug("受信データ：" + resLog);
 
                     // Json文字列を中継クラスにデシリアライズしてメッセージの取り出し
-                    PdfoJsonResult result2 = jsonDeserialized(res);
+                    PdfoJsonResult jsonResult = jsonDeserialized(res);
                     // The serializer leaves any member missing from the reply as null, so these
                     // values may log as empty.
-                    LOGGER.info("resultCode：" + result2.resultCode);
-                    LOGGER.info("resultMsg ：" + result2.resultMsg);
-                    LOGGER.info("errMsg    ：" + result2.errMsg);
+                    LOGGER.info("resultCode：" + jsonResult.resultCode);
+                    LOGGER.info("resultMsg ：" + jsonResult.resultMsg);
+                    LOGGER.info("errMsg    ：" + jsonResult.errMsg);
 
                     // 結果メッセージ表示
-                    MessageBox.Show(result2.resultMsg);
+                    MessageBox.Show(jsonResult.resultMsg);
                 }
             }
 
