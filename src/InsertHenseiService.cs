@@ -153,8 +153,7 @@ namespace PdcCharNoGetter
             wc.Dispose();
 
             // The reply bytes are decoded as UTF-8.
-            string retSt = Encoding.UTF8.GetString(resData);
-            return retSt;
+            return Encoding.UTF8.GetString(resData);
         }
 
     }
